@@ -1,0 +1,11 @@
+using System;
+using System.IO;
+
+namespace ZenreLia
+{
+    public static class DbConstants2
+    {
+        static string DBFileName = "Courses2.db3";
+        public static string DatabasePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), DBFileName);
+    }
+}

@@ -1,0 +1,84 @@
+using MarcTron.Plugin;
+using MarcTron.Plugin.Controls;
+using MySqlConnector;
+using ZenreLia.DataConfigRP;
+using System;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ZenreLia
+{
+    public partial class MainPage : TabbedPage
+    {
+        public static string Notification = string.Empty;
+
+        private async void Missions_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+
+            // The handler expects the sender to be a TextCell whose BindingContext text is the
+            // details URL opened by the third option.
+            var url = ((TextCell)sender).BindingContext.ToString();
+
+            // The returned label is compared against these same literals below, so any label
+            // edited here must also change in the matching branch.
+            string action = await DisplayActionSheet("حدد الخيار المناسب", "اغلاق", "إستبدال النقاط", "عرض تفاصيل الجائزة", "عرض موقع التفاصيل");
+
+            if (action == "إستبدال النقاط")
+            {
+                string License = Startup.License;
+                string[] stringArray = new string[]
+                    { "ديسكورد", "فيسبوك", "فتح موقع نوفا", "وتساب"};
+
+                string ContactUsReasons = await DisplayActionSheet("تم النسخ, إختر  وسيتم فتحه مباشرة", "إغلاق", null, stringArray);
+                string action_ = ContactUsReasons;
+
+                // The credits value is read when the request is built.
+                string copytext = (((TextCell)sender).Text + "\n\nMy Device ID: " + License + "\n\nMy Credits = " + credits + "\n\n أتفهم انه لايجب التواصل إلا اذا كنت املك مايكفي وقد يؤدي المخالفة إلى حظري من إستخدام التطبيق");
+
+                // The clipboard is filled before any channel opens, and even when the channel
+                // sheet is closed, so the user always has the request to paste.
+                await Clipboard.SetTextAsync(copytext);
+
+                {
+                    if (action_ == "ديسكورد")
+                    { 
+                        await Xamarin.Essentials.Launcher.OpenAsync("https://nova-rp.example/discord");
+                    }
+                    else if (action_ == "فيسبوك")
+                    {
+                        await Xamarin.Essentials.Launcher.OpenAsync("https://nova-rp.example/facebook");
+                    }
+                    else if (action_ == "فتح موقع نوفا")
+                    {
+                        await Xamarin.Essentials.Launcher.OpenAsync("https://nova-rp.example");
+                    }
+                    else if (action_ == "وتساب")
+                    {
+                        // WhatsApp receives the same request text, appended to the link unchanged.
+                        await Xamarin.Essentials.Launcher.OpenAsync("https://wa.me/+15550100000?text=" + copytext);
+                    }
+                }
+            }
+            else if (action == "عرض تفاصيل الجائزة")
+            {
+                  
+                string test = (((TextCell)sender).Text + "\n\n" + ((TextCell)sender).Detail + "\n\n" + ((TextCell)sender).BindingContext);
+
+                // DisplayAlert returns true only for the copy button.
+                var answer = await DisplayAlert("المحتوى", test, "نسخ", "إغلاق");
+                if (answer == true)
+                {
+                    await Clipboard.SetTextAsync(test);
+
+                }
+            }
+            else if (action == "عرض موقع التفاصيل")
+            {
+                await Xamarin.Essentials.Launcher.OpenAsync(url);
+            }
+            
+        }
+
+    }
+}

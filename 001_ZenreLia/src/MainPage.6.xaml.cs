@@ -1,0 +1,140 @@
+using Xamarin.Forms;
+using SQLite;
+using Xamarin.Essentials;
+using MySqlConnector;
+
+namespace ZenreLia
+{
+    public partial class MainPage : TabbedPage
+    {
+        private async void TextCell_Tapped(object sender, System.EventArgs e)
+        {
+            string action;
+
+            string actionLog = "";
+
+            /// Creates a new connection
+            MySqlConnection myConnection = new MySqlConnection("server=203.0.113.10;user=ZenreLia;database=ZenreLia;port=3306;password=YOUR_DB_PASSWORD");
+            MySqlConnection myConnection2 = new MySqlConnection("server=203.0.113.10;user=ZenreLia;database=ZenreLia;port=3306;password=YOUR_DB_PASSWORD");
+
+            string deviceId = Startup.License;
+
+            try
+            {
+                myConnection2.Open();
+            MySqlCommand cmd2 = new MySqlCommand("SELECT DeviceID,isDone FROM Logs WHERE DeviceID=@theDeviceID", myConnection2);
+            cmd2.Parameters.Add("@theDeviceID", MySqlDbType.String);
+            cmd2.Parameters["@theDeviceID"].Value = deviceId;
+
+            MySqlDataReader rdr = await cmd2.ExecuteReaderAsync();
+            string readDeviceId = "";
+                        int isDone = 0;
+            while (await rdr.ReadAsync())
+            {
+                readDeviceId = rdr[0].ToString();
+                isDone = int.Parse(rdr[1].ToString());
+                
+            }
+            if (readDeviceId == deviceId && readDeviceId != null && readDeviceId != "")
+            {
+                actionLog = "إتمام المهمة وإرسال الدليل";
+                if(isDone == 2)
+                {
+                    /// Here check if the offer was done before
+                    ((TextCell)sender).IsEnabled = false;
+                    ((TextCell)sender).Text = "(Done Before)" + ((TextCell)sender).Text;
+                    return;
+                }
+            }
+            else
+            {
+                actionLog = "قبول المهمة";
+            }
+            rdr = null;
+            readDeviceId = null;
+        }
+        catch
+        {
+
+                await DisplayAlert("حدث خطئ","حدث خطئ ما,حاول لاحقا\nERROR_576","حسنا");            }
+
+            action = await DisplayActionSheet("حدد الخيار المناسب", "اغلاق", actionLog, "عرض تفاصيل الجائزة", "نسخ المهمة لمشاركتها");
+             switch (action)
+            {
+                case "قبول المهمة":
+                    myConnection.Open();
+                    MySqlCommand cmd = new MySqlCommand("INSERT INTO Logs(offerName,DeviceID) VALUES(@offerName,@theDeviceID)", myConnection);
+                    cmd.Parameters.Add("@theDeviceID", MySqlDbType.String);
+                    cmd.Parameters["@theDeviceID"].Value = deviceId;
+                    cmd.Parameters.Add("@offerName", MySqlDbType.String);
+                    cmd.Parameters["@offerName"].Value = ((TextCell)sender).Text;
+                    await cmd.ExecuteNonQueryAsync();
+
+                    break;
+                case "إتمام المهمة وإرسال الدليل":
+
+
+                    string deliverAsk = await DisplayActionSheet("كيف تريد إرسال الدليل؟", "إغلاق", null, "ديسكورد","فيسبوك","فتح موقع سحابة النخيل","وتساب");
+
+                    string stringy = ((TextCell)sender).Text + "\n\n My Device ID:" + deviceId
+                  + "\n\n سأرسل صورة ورابط للدليل الان";
+
+                    await Clipboard.SetTextAsync(stringy);
+
+                    switch (deliverAsk)
+                    {
+                        case "ديسكورد":
+                            await Launcher.OpenAsync("https://palm-cloud.example/discord");
+                            break;
+                        case "فيسبوك":
+                            await Launcher.OpenAsync("https://palm-cloud.example/facebook");
+                            break;
+                        case "فتح موقع سحابة النخيل":
+
+                            await Launcher.OpenAsync("https://palm-cloud.example");
+                            break;
+                        case "وتساب":
+
+                            await Launcher.OpenAsync("https://wa.me/+10000000000?text=" + stringy);
+
+                            break;
+                      
+
+                    }
+
+                    bool choice = await DisplayAlert("تأكيد", "هل قمت بإرسال الدليل؟ يرجى التحديد بعناية", "نعم", "لا");
+
+                    if (choice == true)
+                    {
+                        await DisplayAlert("تم الأمر", "قيد المراجعة, يرجى عدم التواصل , ستتم مراجعة التأكيد يدويا من قبل الإدارة وإضافة النقاط قريبا", "حسنا");
+                    }
+                    break;
+                case "عرض تفاصيل الجائزة":
+                    string two = "" + ((TextCell)sender).Text + "\n\n" + ((TextCell)sender).Detail + "\n\n" + ((TextCell)sender).BindingContext;
+
+
+                    bool deliver = await DisplayAlert("المحتوى", two, "نسخ بالكامل", "نسخ السطر الاخير فقط");
+
+                    if (deliver == true)
+                    {
+                        await Clipboard.SetTextAsync(two);
+                    }
+                    else
+                    {
+                        await Clipboard.SetTextAsync(((TextCell)sender).BindingContext.ToString());
+
+                    }
+
+                    break;
+                case "نسخ المهمة لمشاركتها":
+
+                    await Clipboard.SetTextAsync(((TextCell)sender).BindingContext.ToString());
+
+                    break;
+            }
+
+            myConnection2.Close();
+            myConnection.Close();
+        }
+    }
+}
