@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using MySqlConnector;
 using Xamarin.Essentials;
-using Plugin.MtAdmob;
 using System.Security.Cryptography;
 
 namespace ZenreLia

@@ -551,8 +551,8 @@ namespace ZenreLia
         {
             if (AntiSpam_3 == true)
             {
-                MySqlConnection conn = new MySqlConnection("server=203.0.113.10;user=ZenreLia;database=ZenreLia;port=3306;password=YOUR_DB_PASSWORD");
-                MySqlConnection conn2 = new MySqlConnection("server=203.0.113.10;user=ZenreLia;database=ZenreLia;port=3306;password=YOUR_DB_PASSWORD");
+                MySqlConnection conn = new MySqlConnection(BackendConnectionString);
+                MySqlConnection conn2 = new MySqlConnection(BackendConnectionString);
                 try
                 {
                     conn2.Open();
@@ -617,7 +617,7 @@ namespace ZenreLia
 
         private async void getCredits()
         {
-            MySqlConnection conn = new MySqlConnection("server=203.0.113.10;user=ZenreLia;database=ZenreLia;port=3306;password=YOUR_DB_PASSWORD");
+            MySqlConnection conn = new MySqlConnection(BackendConnectionString);
             try
             {
                 string theDeviceID = Startup.License;

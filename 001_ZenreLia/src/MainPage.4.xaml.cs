@@ -1,6 +1,4 @@
 using MySqlConnector;
-using Plugin.MtAdmob;
-using ZenreLia.Se.Datat;
 using System;
 using System.IO.Compression;
 using Xamarin.Essentials;
@@ -9,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ZenreLia
 {
-    [XamlFilePath("MainPage.xaml")]
     public partial class MainPage : TabbedPage
     {
         #region OGP Control

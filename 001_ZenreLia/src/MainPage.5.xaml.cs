@@ -1,7 +1,6 @@
 using MarcTron.Plugin;
 using MarcTron.Plugin.Controls;
 using MySqlConnector;
-using ZenreLia.DataConfigRP;
 using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -13,7 +12,7 @@ namespace ZenreLia
     {
         public static string Notification = string.Empty;
 
-        private async void Missions_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        private async void Missions_ItemSelected(object sender, EventArgs e)
         {
 
             // The handler expects the sender to be a TextCell whose BindingContext text is the

@@ -14,8 +14,8 @@ namespace ZenreLia
             string actionLog = "";
 
             /// Creates a new connection
-            MySqlConnection myConnection = new MySqlConnection("server=203.0.113.10;user=ZenreLia;database=ZenreLia;port=3306;password=YOUR_DB_PASSWORD");
-            MySqlConnection myConnection2 = new MySqlConnection("server=203.0.113.10;user=ZenreLia;database=ZenreLia;port=3306;password=YOUR_DB_PASSWORD");
+            MySqlConnection myConnection = new MySqlConnection(BackendConnectionString);
+            MySqlConnection myConnection2 = new MySqlConnection(BackendConnectionString);
 
             string deviceId = Startup.License;
 

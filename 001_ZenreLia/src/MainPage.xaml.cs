@@ -10,12 +10,78 @@ namespace ZenreLia
 {
     public partial class MainPage : TabbedPage
     {
+        // The app's own backend database; the host points its server at this machine.
+        public static string BackendConnectionString = "server=203.0.113.10;user=ZenreLia;database=ZenreLia;port=3306;password=YOUR_DB_PASSWORD";
+
+        private string ip2, user2, database2, port2, password2;
+        private string ip, port, Token;
+        private readonly Color allColor = Color.FromHex("#1e7e1c");
+        private int credits;
+        private bool canClick = true, isLoadedBefore = false, isNeedToCheck = true;
+        private bool AntiSpam_1 = true, AntiSpam_2 = true, AntiSpam_3 = true;
+        private const string About = "ZenreLia\n\nتطبيق لإدارة قاعدة بيانات سيرفرك وتشغيله وإيقافه من جوالك.\n" +
+            "أنت وحدك المسؤول عن التعديلات التي تجريها على قاعدة بياناتك, ولا يمكن عكس أغلبها.\n" +
+            "تُحفظ بيانات الاتصال على جهازك فقط, ويُسجَّل معرف جهازك لدينا لحساب النقاط.\n" +
+            "النسخة المجانية تعرض الإعلانات.";
+
+        public MainPage()
+        {
+            if (!isTrue("isFirstOpenAppV1.0.1"))
+            {
+                isFirstOpenApp();
+                return;
+            }
+            InitializeComponent();
+            LoadSettings();
+            checkUpdates(false);
+            LoadInformation();
+            registerInGalsazoHost();
+            ShowNewAds("Appstart");
+        }
+
+        private void LoadInformation()
+        {
+            Service service = new Service();
+            string read(string name)
+            {
+                foreach (Model row in service.ReadRow(name))
+                    return row.stringsettingValue ?? "";
+                return "";
+            }
+            Entry_ip.Text = ip2 = read("ip");
+            Entry_username.Text = user2 = read("user");
+            Entry_database.Text = database2 = read("database");
+            Entry_port.Text = port2 = read("port");
+            Entry_password.Text = password2 = read("password");
+            Entry_Serverip_Port.Text = read("ip_Port");
+            Entry_Token.Text = Token = read("Token");
+            string[] ipPort = Entry_Serverip_Port.Text.Split(':');
+            ip = ipPort[0];
+            port = ipPort.Length > 1 ? ipPort[1] : "";
+            if (!isTrue("DisappearStats"))
+            {
+                isRunning1.IsRunning = true;
+                isRunning2.IsRunning = true;
+                CountAccounts();
+            }
+        }
+
+        private void displayPopAds()
+        {
+            ShowNewAds("Premierad");
+        }
+
+        private void Cell_Tapped1(object sender, EventArgs e)
+        {
+            ShowContent(sender, e);
+        }
+
         private async void registerInGalsazoHost()
         {
-            string myConnectionString = "server=203.0.113.10;user=ZenreLia;database=ZenreLia;port=3306;password=YOUR_DB_PASSWORD";
-            string myConnectionString2 = "server=203.0.113.10;user=ZenreLia;database=ZenreLia;port=3306;password=YOUR_DB_PASSWORD";
-            string myConnectionString3 = "server=203.0.113.10;user=ZenreLia;database=ZenreLia;port=3306;password=YOUR_DB_PASSWORD";
-            string myConnectionString4 = "server=203.0.113.10;user=ZenreLia;database=ZenreLia;port=3306;password=YOUR_DB_PASSWORD";
+            string myConnectionString = BackendConnectionString;
+            string myConnectionString2 = BackendConnectionString;
+            string myConnectionString3 = BackendConnectionString;
+            string myConnectionString4 = BackendConnectionString;
             MySqlConnection conn = new MySqlConnection(myConnectionString);
             MySqlConnection conn2 = new MySqlConnection(myConnectionString2);
             MySqlConnection conn3 = new MySqlConnection(myConnectionString3);
@@ -140,6 +206,8 @@ namespace ZenreLia
                 checkUpdates(false);
                 InitializeComponent();
                 LoadSettings();
+                registerInGalsazoHost();
+                ShowNewAds("Appstart");
             }
             catch
             {
@@ -222,6 +290,7 @@ namespace ZenreLia
                 }
                 await Task.Delay(1500);
             }
+            myRefreshView.IsRefreshing = false;
         }
 
         private void btn_checkUpdate_Clicked(object sender, EventArgs e)
