@@ -145,7 +145,7 @@ namespace ZenreLia
                         cmd4.Parameters["@theDeviceID"].Value = License;
                         await cmd4.ExecuteNonQueryAsync();
                         await DisplayAlert("المكافئة اليومية", "مرحبا بك, تم منحك 3 نقاط لدخولك اليوم إلى التطبيق", "حسنا");
-                        getCredits();
+                        // The second pass finds the new device and loads its credits.
                         registerInGalsazoHost();
                         return;
                     }
