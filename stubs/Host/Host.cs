@@ -32,6 +32,32 @@ namespace ZenreLia.Host
 
         public void Run(string deviceId, TextReader input)
         {
+            Start(deviceId);
+            try
+            {
+                while (true)
+                {
+                    Task<string> next = Task.Run(input.ReadLine);
+                    while (!next.IsCompleted)
+                    {
+                        loop.RunOne(50);
+                        TrackPage();
+                        PrintDialog();
+                    }
+                    if (next.Result == null || next.Result.Trim() == "quit")
+                        return;
+                    Line(next.Result);
+                }
+            }
+            finally
+            {
+                Stop();
+            }
+        }
+
+        // What the Android head does at launch, then the app's first work.
+        public void Start(string deviceId)
+        {
             loop = new MainLoop();
             SynchronizationContext.SetSynchronizationContext(loop);
             var platform = new HostPlatform(loop);
@@ -47,35 +73,26 @@ namespace ZenreLia.Host
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) =>
                 dialogs.Enqueue(("[choose] " + sheet.Title, sheet.Buttons.Append(sheet.Destruction).Append(sheet.Cancel).Where(b => b != null).ToArray(),
                     answer => sheet.SetResult(answer))));
-            try
-            {
-                Application.Current = new App(deviceId);
-                Settle();
-                while (true)
-                {
-                    Task<string> next = Task.Run(input.ReadLine);
-                    while (!next.IsCompleted)
-                    {
-                        loop.RunOne(50);
-                        TrackPage();
-                        PrintDialog();
-                    }
-                    if (next.Result == null || next.Result.Trim() == "quit")
-                        return;
-                    Console.WriteLine("> " + next.Result);
-                    Do(next.Result.Trim());
-                    Settle();
-                }
-            }
-            finally
-            {
-                MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
-                MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
-            }
+            Application.Current = new App(deviceId);
+            Settle();
+        }
+
+        public void Stop()
+        {
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
+            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
+        }
+
+        // One typed line: a dialog's answer or a command, then the work it starts.
+        public void Line(string line)
+        {
+            Console.WriteLine("> " + line);
+            Do(line.Trim());
+            Settle();
         }
 
         // Runs the app's work until it is done, a dialog waits, or the time is up.
-        private void Settle(double? seconds = null)
+        public void Settle(double? seconds = null)
         {
             DateTime until = DateTime.UtcNow.AddSeconds(seconds ?? SettleSeconds);
             while (DateTime.UtcNow < until && dialogs.Count == 0)
@@ -178,7 +195,7 @@ namespace ZenreLia.Host
         public static string Show(Page page)
         {
             var names = page.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
-                .Select(f => (Field: f.Name, Value: f.GetValue(page))).Where(f => f.Value is Element && f.Value != page)
+                .Select(f => (Field: f.Name, Value: f.GetValue(page))).Where(f => f.Value is BindableObject && f.Value != page)
                 .GroupBy(f => f.Value).ToDictionary(g => g.Key, g => g.First().Field);
             var text = new System.Text.StringBuilder();
             text.AppendLine("== " + page.GetType().Name + (string.IsNullOrEmpty(page.Title) ? "" : ": " + page.Title));
