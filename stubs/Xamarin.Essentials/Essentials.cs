@@ -10,7 +10,7 @@ namespace Xamarin.Essentials
     public static class Connectivity
     {
         // This machine reaches the app's servers through the host's web stand-in.
-        public static NetworkAccess NetworkAccess { get; set; } = NetworkAccess.Internet;
+        public static NetworkAccess NetworkAccess => NetworkAccess.Internet;
     }
 
     public static class Clipboard
