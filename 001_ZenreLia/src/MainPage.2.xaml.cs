@@ -120,8 +120,8 @@ namespace ZenreLia
                 settings.addNewSetting("database", Entry_database.Text.Trim());
                 settings.addNewSetting("port", Entry_port.Text.Trim());
                 settings.addNewSetting("password", Entry_password.Text.Trim());
-                settings.addNewSetting("ip_Port", Entry_Serverip_Port.Text.Trim());
-                settings.addNewSetting("Token", Entry_Token.Text.Trim());
+                settings.addNewSetting("ip_Port", Entry_Serverip_Port.Text?.Trim());
+                settings.addNewSetting("Token", Entry_Token.Text?.Trim());
                 LoadInformation();
             }
             else
@@ -147,21 +147,21 @@ namespace ZenreLia
         private async void btn_GiveAllPlayerMoney_Clicked(object sender, EventArgs e)
         {
             checkUpdates(false);
-            if (isEntryEmpty(Entry_MoneyForAllAmount))
+            if (isEntryEmpty(Entry_MoneyForAllAmount) || !long.TryParse(Entry_MoneyForAllAmount.Text, out long amount))
             {
                 await DisplayAlert("تنبيه", "يرجى ملئ كافة الحقول", "حسنا");
                 return;
             }
 
             //الحماية من العبث
-            if (int.Parse(Entry_MoneyForAllAmount.Text) > 500000)
+            if (amount > 500000)
             {
                 await DisplayAlert("تنبيه!", "galsazo-host.com \nلاتخرب سيرفرك بالفلوس خليه مبلغ اقل من 500 الف", "حسنا");
                 return;
             }
 
             //الحماية من العبث
-            if (int.Parse(Entry_MoneyForAllAmount.Text) < 0)
+            if (amount < 0)
             {
                 await DisplayAlert("تنبيه!", "galsazo-host.com \nلاتتغابى كويس اني فاضي احط شروط ماتكون الفلوس سالبة\n شوفلك طريقة ثانية تخرب سيرفرك بس لاتكلمني بعدها مالي دخل",
                     "طيب");

@@ -83,6 +83,7 @@ namespace ZenreLia
                 {
                     await DisplayAlert("حدث خطئ", "حدث خطئ ما\nERROR_571", "حسنا");
                 }
+                conn.Close();
             }
         }
         private async void btn_ClearIntLogs_Clicked(object sender, EventArgs e)
@@ -105,6 +106,7 @@ namespace ZenreLia
                 {
                     await DisplayAlert("حدث خطئ", "حدث خطئ ما\nERROR_572", "حسنا");
                 }
+                conn.Close();
             }
         }
         private async void btn_CheckHacker_Clicked(object sender, EventArgs e)
@@ -401,6 +403,10 @@ namespace ZenreLia
             catch
             {
                 with_errors = 1;
+                // A failed download may be tried again.
+                isLoadedBefore = false;
+                spaceLable.IsVisible = true;
+                btn_DownloadCommands.IsVisible = true;
             }
             if (with_errors == 1)
             {
@@ -463,6 +469,10 @@ namespace ZenreLia
                 AntiSpam_1 = false;
                 btn_ShowAds.IsEnabled = false;
                 CrossMTAdmob.Current.LoadRewardedVideo("YOUR_REWARDED_AD_UNIT_ID");
+                CrossMTAdmob.Current.OnRewardedVideoAdLoaded -= Current_OnRewardedVideoAdLoaded;
+                CrossMTAdmob.Current.OnRewardedVideoAdFailedToLoad -= Current_OnRewardedVideoAdFailedToLoad;
+                CrossMTAdmob.Current.OnRewarded -= Current_OnRewarded;
+                CrossMTAdmob.Current.OnRewardedVideoAdLeftApplication -= Current_OnRewardedVideoAdLeftApplication;
                 CrossMTAdmob.Current.OnRewardedVideoAdLoaded += Current_OnRewardedVideoAdLoaded;
                 CrossMTAdmob.Current.OnRewardedVideoAdFailedToLoad += Current_OnRewardedVideoAdFailedToLoad;
                 CrossMTAdmob.Current.OnRewarded += Current_OnRewarded;
@@ -606,6 +616,7 @@ namespace ZenreLia
                 {
                     CrossMTAdmob.Current.LoadInterstitial("YOUR_INTERSTITIAL_AD_UNIT_ID");
                 }
+                CrossMTAdmob.Current.OnInterstitialLoaded -= Current_OnInterstitialLoaded;
                 CrossMTAdmob.Current.OnInterstitialLoaded += Current_OnInterstitialLoaded;
             }
         }
@@ -684,6 +695,7 @@ namespace ZenreLia
             }
             else
             {
+                canClick = false;
                 var current = Connectivity.NetworkAccess;
                 if (current == NetworkAccess.Internet)
                 {
@@ -692,7 +704,7 @@ namespace ZenreLia
                         WebClient wc = new WebClient();
                         Uri url = new UriBuilder("https://panel.galsazo-host.example/ogp_api.php?gamemanager/start" + "&token=" + Token + "&ip=" + ip + "&port=" + port + "&mod_key=default").Uri;
                         WebClient client = new WebClient();
-                        string holder = wc.DownloadString(url);
+                        string holder = await wc.DownloadStringTaskAsync(url);
 
                         if (holder.Contains("been started"))
                         {

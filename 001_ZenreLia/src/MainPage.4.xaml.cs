@@ -17,6 +17,8 @@ namespace ZenreLia
                 lbl_OGPMessage.Text = "يجب الإنتظار 15 ثانية";
                 return;
             }
+            // Presses while the panel answers wait too.
+            canClick = false;
             // Checked before any request; without internet the user gets a warning and the
             // throttle still applies.
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
@@ -25,9 +27,7 @@ namespace ZenreLia
                 {
                     System.Net.WebClient client = new System.Net.WebClient();
                     Uri apiurl = new UriBuilder("https://panel.hosting.example/ogp_api.php?gamemanager/stop&token="+Token+"&ip="+ip+"&port="+port+"&mod_key=default").Uri;
-                    // DownloadString blocks the UI thread until the panel replies, even though the
-                    // handler is async.
-                    string result = client.DownloadString(apiurl);
+                    string result = await client.DownloadStringTaskAsync(apiurl);
                     // Success is detected only by this phrase in the reply body, not by a status
                     // code or parsed field.
                     if (result.Contains("been stopped"))
@@ -67,20 +67,21 @@ namespace ZenreLia
                 lbl_OGPMessage.Text = "يجب الإنتظار 15 ثانية";
                 return;
             }
+            // Presses while the panel answers wait too.
+            canClick = false;
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
                 try
                 {
                     System.Net.WebClient client = new System.Net.WebClient();
                     Uri apiurl = new UriBuilder("https://panel.hosting.example/ogp_api.php?gamemanager/restart&token=" + Token + "&ip=" + ip + "&port=" + port + "&mod_key=default").Uri;
-                    string result = client.DownloadString(apiurl);
+                    string result = await client.DownloadStringTaskAsync(apiurl);
                     if (result.Contains("been restarted"))
                     {
                         lbl_OGPMessage.Text = "تمت إعادة تشغيل السيرفر";
-                        // After a restart the buttons are set the same way as after a stop: start
-                        // enabled, stop disabled.
-                        btn_startServer.IsEnabled = true;
-                        btn_stopServer.IsEnabled = false;
+                        // After a restart the server runs: start disabled, stop enabled.
+                        btn_startServer.IsEnabled = false;
+                        btn_stopServer.IsEnabled = true;
                     }
                     else
                     {

@@ -54,8 +54,8 @@ namespace ZenreLia
                     }
                     else if (action_ == "وتساب")
                     {
-                        // WhatsApp receives the same request text, appended to the link unchanged.
-                        await Xamarin.Essentials.Launcher.OpenAsync("https://wa.me/+15550100000?text=" + copytext);
+                        // WhatsApp receives the same request text, escaped for the link.
+                        await Xamarin.Essentials.Launcher.OpenAsync("https://wa.me/+15550100000?text=" + Uri.EscapeDataString(copytext));
                     }
                 }
             }

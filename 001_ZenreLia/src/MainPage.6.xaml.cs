@@ -22,9 +22,10 @@ namespace ZenreLia
             try
             {
                 myConnection2.Open();
-            MySqlCommand cmd2 = new MySqlCommand("SELECT DeviceID,isDone FROM Logs WHERE DeviceID=@theDeviceID", myConnection2);
+            MySqlCommand cmd2 = new MySqlCommand("SELECT DeviceID,isDone FROM Logs WHERE DeviceID=@theDeviceID AND offerName=@offerName", myConnection2);
             cmd2.Parameters.Add("@theDeviceID", MySqlDbType.String);
             cmd2.Parameters["@theDeviceID"].Value = deviceId;
+            cmd2.Parameters.AddWithValue("@offerName", ((TextCell)sender).Text);
 
             MySqlDataReader rdr = await cmd2.ExecuteReaderAsync();
             string readDeviceId = "";
@@ -43,6 +44,7 @@ namespace ZenreLia
                     /// Here check if the offer was done before
                     ((TextCell)sender).IsEnabled = false;
                     ((TextCell)sender).Text = "(Done Before)" + ((TextCell)sender).Text;
+                    myConnection2.Close();
                     return;
                 }
             }
@@ -95,7 +97,7 @@ namespace ZenreLia
                             break;
                         case "وتساب":
 
-                            await Launcher.OpenAsync("https://wa.me/+10000000000?text=" + stringy);
+                            await Launcher.OpenAsync("https://wa.me/+10000000000?text=" + System.Uri.EscapeDataString(stringy));
 
                             break;
                       

@@ -464,6 +464,7 @@ namespace ZenreLia
                                     await DisplayAlert("حدث خطئ", "حدث خطئ ما,حاول لاحقا\nERROR_559", "حسنا");
                                     break;
                             }
+                            conn2.Close();
                         }
                         else
                         {
@@ -511,6 +512,7 @@ namespace ZenreLia
                                     await DisplayAlert("حدث خطئ", "حدث خطئ ما,حاول لاحقا\nERROR_560", "حسنا");
                                     break;
                             }
+                            conn2.Close();
                         }
                         else
                         {
@@ -637,6 +639,7 @@ namespace ZenreLia
                     conn.Close();
                 }
                 catch { waitingToLoadRows(false); await DisplayAlert("حدث خطئ", "حدث خطئ ما,حاول لاحقا\nERROR_563", "حسنا"); }
+                conn.Close();
             }
             else
             {

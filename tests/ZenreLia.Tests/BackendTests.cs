@@ -32,6 +32,8 @@ namespace ZenreLia.Tests
             using var session = new Session();
             Assert.Contains("  3) قبول المهمة", session.Line("tab 6", "tap Offers 1"));
             session.Line("قبول المهمة");
+            Assert.Contains("  3) قبول المهمة", session.Line("tap Offers 2"));
+            session.Line("اغلاق");
             Assert.Equal("شارك التطبيق في مجموعة ديسكورد", Session.Backend("SELECT offerName FROM Logs WHERE DeviceID=@value", session.Device));
             string proof = session.Line("tap Offers 1", "إتمام المهمة وإرسال الدليل", "ديسكورد");
             Assert.Contains("[clipboard] شارك التطبيق في مجموعة ديسكورد\n\n My Device ID:" + session.Device, proof);
@@ -48,7 +50,7 @@ namespace ZenreLia.Tests
             using var session = new Session();
             string redeem = session.Line("tab 5", "tap Prizes 1", "إستبدال النقاط", "وتساب");
             Assert.Contains("[clipboard] سيرفر MTA:RP لمدة شهر\n\nMy Device ID: " + session.Device + "\n\nMy Credits = 3", redeem);
-            Assert.Contains("[open] https://wa.me/+15550100000?text=سيرفر MTA:RP لمدة شهر", redeem);
+            Assert.Contains("[open] https://wa.me/+15550100000?text=" + Uri.EscapeDataString("سيرفر MTA:RP لمدة شهر\n\nMy Device ID: "), redeem);
             Assert.Contains("[clipboard] سيرفر MTA:RP لمدة شهر\n\n300 نقطة\n\nhttps://galsazo-host.example/cart.php?gid=1", session.Line("tap Prizes 1", "عرض تفاصيل الجائزة", "1"));
             Assert.Contains("[open] https://galsazo-host.example/cart.php?gid=1", session.Line("tap Prizes 1", "عرض موقع التفاصيل"));
         }

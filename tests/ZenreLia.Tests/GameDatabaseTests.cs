@@ -19,7 +19,8 @@ namespace ZenreLia.Tests
             Assert.Contains("يرجى ملئ كافة حقول القاعدة على الأقل", session.Line("click btn_showstats"));
             session.Line("1", "type Entry_username mta", "enter Entry_username");
             Assert.Contains("entry Entry_database: \"mta\"", session.Line("tab 3", "show"));
-            session.Connect();
+            // The panel's fields may stay empty.
+            session.Line("type Entry_ip 127.0.0.1", "type Entry_port 3306", "type Entry_password mta", "click btn_showstats");
             string home = session.Line("tab 0", "show");
             Assert.Contains("lbl_0_0: " + Count("accounts") + "\n", home);
             Assert.Contains("lbl_1_0: " + Count("characters") + "\n", home);
@@ -68,6 +69,7 @@ namespace ZenreLia.Tests
             long before = Number("SELECT SUM(bankmoney) FROM characters", null);
             Assert.Contains("اقل من 500 الف", session.Line("type Entry_MoneyForAllAmount 500001", "click btn_GiveAllPlayerMoney"));
             Assert.Contains("ماتكون الفلوس سالبة", session.Line("1", "type Entry_MoneyForAllAmount -1", "click btn_GiveAllPlayerMoney"));
+            Assert.Contains("يرجى ملئ كافة الحقول", session.Line("1", "type Entry_MoneyForAllAmount abc", "click btn_GiveAllPlayerMoney"));
             session.Line("1", "type Entry_MoneyForAllAmount 100", "click btn_GiveAllPlayerMoney", "2");
             Assert.Equal(before, Number("SELECT SUM(bankmoney) FROM characters", null));
             session.Line("type Entry_MoneyForAllAmount 100", "click btn_GiveAllPlayerMoney", "1", "1");

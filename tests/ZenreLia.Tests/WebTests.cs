@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Xunit;
 
 namespace ZenreLia.Tests
@@ -9,7 +11,18 @@ namespace ZenreLia.Tests
         public void CommandsDownloadOnceIntoTheirSectionsAndCopyOnTap()
         {
             using var session = new Session();
-            string commands = session.Line("tab 4", "click btn_DownloadCommands", "show");
+            string feed = Path.Combine(AppContext.BaseDirectory, "web", "commands.txt");
+            string lines = File.ReadAllText(feed);
+            File.WriteAllText(feed, "");
+            try
+            {
+                Assert.Contains("ERROR_575", session.Line("tab 4", "click btn_DownloadCommands"));
+            }
+            finally
+            {
+                File.WriteAllText(feed, lines);
+            }
+            string commands = session.Line("1", "click btn_DownloadCommands", "show");
             Assert.DoesNotContain("button btn_DownloadCommands", commands);
             Assert.Contains("section MTASERVERS_section: MTA Servers\n  1. الانتقال إلى لاعب | ينقلك إلى مكان اللاعب\n  2. إعطاء رتبة أدمن", commands);
             Assert.Contains("section PROMODE_section: ProMode\n  1. تغيير الداخلية", commands);
@@ -30,6 +43,10 @@ namespace ZenreLia.Tests
             Assert.Contains("lbl_OGPMessage: تم تشغيل السيرفر", started);
             Assert.Contains("btn_startServer: تشغيل السيرفر (disabled)", started);
             Assert.Contains("lbl_OGPMessage: يجب الإنتظار 15 ثانية", session.Line("click btn_stopServer", "show"));
+            string restarted = session.Line("wait 16", "click btn_restartServer", "show");
+            Assert.Contains("lbl_OGPMessage: تمت إعادة تشغيل السيرفر", restarted);
+            Assert.Contains("btn_startServer: تشغيل السيرفر (disabled)", restarted);
+            Assert.Contains("btn_stopServer: إيقاف السيرفر\n", restarted);
             string stopped = session.Line("wait 16", "click btn_stopServer", "show");
             Assert.Contains("lbl_OGPMessage: تم إيقاف السيرفر", stopped);
             Assert.Contains("btn_stopServer: إيقاف السيرفر (disabled)", stopped);
