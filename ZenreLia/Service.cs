@@ -11,7 +11,7 @@ namespace ZenreLia
         {
             /// Determine if we need to update
             bool NewSetting = true;
-            Database2 db = new Database2();
+            Database db = new Database();
             SQLiteConnection conn = db.Connection;
             foreach (Model modelRow in ReadRow(name))
             {
@@ -33,7 +33,7 @@ namespace ZenreLia
         {
             /// Determine if we need to update
             bool NewSetting = true;
-            Database2 db = new Database2();
+            Database db = new Database();
             SQLiteConnection conn = db.Connection;
             foreach (Model modelRow in ReadRow(name))
             {
@@ -54,7 +54,7 @@ namespace ZenreLia
 
         public List<Model> ReadRow(string name)
         {
-            Database2 db = new Database2();
+            Database db = new Database();
             SQLiteConnection conn = db.Connection;
 
             return conn.Query<Model>("SELECT * FROM " + " Model WHERE" + " settingName= ?", name);
@@ -62,7 +62,7 @@ namespace ZenreLia
 
         public void DeleteRow(string name)
         {
-            Database2 db = new Database2();
+            Database db = new Database();
             SQLiteConnection conn = db.Connection;
 
             conn.Query<Model>("DELETE FROM Model WHERE settingName = ?", name);
@@ -71,14 +71,14 @@ namespace ZenreLia
 
         public void UpdateRow(string name, int value)
         {
-            Database2 db = new Database2();
+            Database db = new Database();
             SQLiteConnection conn = db.Connection;
 
             conn.Query<Model>("UPDATE Model SET settingName = ?, settingValue = ? WHERE settingName = ?", name, value, name);
         }
         public void UpdateRow(string name, string value)
         {
-            Database2 db = new Database2();
+            Database db = new Database();
             SQLiteConnection conn = db.Connection;
 
             conn.Query<Model>("UPDATE Model SET settingName = ?, stringsettingValue = ? WHERE settingName = ?", name, value, name);

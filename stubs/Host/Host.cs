@@ -63,7 +63,7 @@ namespace ZenreLia.Host
             var platform = new HostPlatform(loop);
             Device.PlatformServices = platform;
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(platform);
-            Directory.CreateDirectory(Path.GetDirectoryName(DbConstants2.DatabasePath));
+            Directory.CreateDirectory(Path.GetDirectoryName(DbConstants.DatabasePath));
             Xamarin.Essentials.VersionTracking.CurrentVersion = typeof(App).Assembly.GetName().Version.ToString(3);
             MainPage.BackendConnectionString = MainPage.BackendConnectionString.Replace("203.0.113.10", Environment.GetEnvironmentVariable("ZENRELIA_BACKEND") ?? "127.0.0.1");
             Web.Start();

@@ -2,11 +2,11 @@ using SQLite;
 
 namespace ZenreLia
 {
-    public class Database2
+    public class Database
     {
         public SQLiteConnection Connection { get; set; }
 
-        public Database2()
+        public Database()
         {
             Initialize();
         }
@@ -14,7 +14,7 @@ namespace ZenreLia
         private void Initialize()
         {
             // Create makes the file on first run; true stores DateTime as ticks.
-            Connection = new SQLiteConnection(DbConstants2.DatabasePath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, true);
+            Connection = new SQLiteConnection(DbConstants.DatabasePath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, true);
             /// Creates the table
             Connection.CreateTable<Model>();
         }
