@@ -7,7 +7,7 @@ namespace ZenreLia
 {
     public partial class MainPage : TabbedPage
     {
-        private async void TextCell_Tapped(object sender, System.EventArgs e)
+        private async void Mission_Tapped(object sender, System.EventArgs e)
         {
             string action;
 

@@ -12,7 +12,7 @@ namespace ZenreLia
     {
         public static string Notification = string.Empty;
 
-        private async void Missions_ItemSelected(object sender, EventArgs e)
+        private async void Prize_Tapped(object sender, EventArgs e)
         {
 
             // The handler expects the sender to be a TextCell whose BindingContext text is the

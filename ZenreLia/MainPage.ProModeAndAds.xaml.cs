@@ -381,19 +381,19 @@ namespace ZenreLia
                         switch (dataf[3].Trim())
                         {
                             case "MTASERVERS_section":
-                                cell.Tapped += Cell_Tapped3;
+                                cell.Tapped += Command_Tapped;
                                 MTASERVERS_section.Add(cell);
                                 break;
                             case "PROMODE_section":
-                                cell.Tapped += Cell_Tapped3;
+                                cell.Tapped += Command_Tapped;
                                 PROMODE_section.Add(cell);
                                 break;
                             case "WEBSITE":
-                                cell.Tapped += Cell_Tapped3;
+                                cell.Tapped += Command_Tapped;
                                 WEBSITE.Add(cell);
                                 break;
                             case "Missions":
-                                cell.Tapped += Cell_Tapped4;
+                                cell.Tapped += DownloadedMission_Tapped;
                                 Missions.Add(cell);
                                 break;
                         }
@@ -413,12 +413,12 @@ namespace ZenreLia
                 await DisplayAlert("حدث خطئ", "حدث خطئ ما,حاول لاحقا\nERROR_575", "حسنا");
             }
         }
-        private async void Cell_Tapped4(object sender, EventArgs e)
+        private async void DownloadedMission_Tapped(object sender, EventArgs e)
         {
             TextCell cell = (TextCell)sender;
             await DisplayAlert(cell.Text, cell.Detail, "Ok");
         }
-        private async void Cell_Tapped3(object sender, EventArgs e)
+        private async void Command_Tapped(object sender, EventArgs e)
         {
             TextCell cell = (TextCell)sender;
             if (await DisplayAlert(cell.Text, cell.Detail, "انسخ", "إغلاق") == true)

@@ -10,7 +10,7 @@ namespace ZenreLia
 {
     public partial class MainPage : TabbedPage
     {
-        private async void Cell_Tapped(object sender, EventArgs e)
+        private async void Account_Tapped(object sender, EventArgs e)
         {
             if (CheckLicenseOnLineFunctions())
             {

@@ -71,7 +71,7 @@ namespace ZenreLia
             ShowNewAds("Premierad");
         }
 
-        private void Cell_Tapped1(object sender, EventArgs e)
+        private void Character_Tapped(object sender, EventArgs e)
         {
             ShowContent(sender, e);
         }
@@ -401,7 +401,7 @@ namespace ZenreLia
                             while (await rdr.ReadAsync())
                             {
                                 TextCell info = new TextCell();
-                                info.Tapped += Cell_Tapped;
+                                info.Tapped += Account_Tapped;
                                 if (isTrue("HaveConstID"))
                                     info.Text = "[ConstID:" + rdr[0]?.ToString() + "] " + rdr[1]?.ToString() + " (" + rdr[2]?.ToString() + ")";
                                 else
@@ -445,7 +445,7 @@ namespace ZenreLia
                                 {
                                     TextCell info = new TextCell();
                                     info.Text = "[" + rdr[1]?.ToString() + " Hours] " + rdr[0]?.ToString();
-                                    info.Tapped += Cell_Tapped1;
+                                    info.Tapped += Character_Tapped;
                                     info.TextColor = allColor;
                                     info.DetailColor = Color.White;
                                     info.BindingContext = rdr[0];
@@ -493,7 +493,7 @@ namespace ZenreLia
                                 {
                                     TextCell info = new TextCell();
                                     info.Text = "[$" + rdr[1]?.ToString() + "] " + rdr[0]?.ToString();
-                                    info.Tapped += Cell_Tapped1;
+                                    info.Tapped += Character_Tapped;
                                     info.TextColor = allColor;
                                     info.DetailColor = Color.White;
                                     info.BindingContext = rdr[0];
@@ -540,7 +540,7 @@ namespace ZenreLia
                                 TextCell info = new TextCell();
                                 info.Text = rdr[0].ToString();
                                 info.Detail = rdr[1].ToString();
-                                info.Tapped += Cell_Tapped1;
+                                info.Tapped += Character_Tapped;
                                 info.TextColor = allColor;
                                 info.DetailColor = Color.White;
                                 this.tablesection_1.Add(info);
@@ -577,7 +577,7 @@ namespace ZenreLia
                                 TextCell info = new TextCell();
                                 info.Text = "[" + rdr[1]?.ToString() + "] ";
                                 info.Detail = "bank:$" + rdr[2].ToString();
-                                info.Tapped += Cell_Tapped2;
+                                info.Tapped += Faction_Tapped;
                                 info.TextColor = allColor;
                                 info.DetailColor = Color.White;
                                 info.BindingContext = rdr[0];
@@ -603,7 +603,7 @@ namespace ZenreLia
 
         }
 
-        private async void Cell_Tapped2(object sender, EventArgs e)
+        private async void Faction_Tapped(object sender, EventArgs e)
         {
             if (CheckLicenseOnLineFunctions())
             {
@@ -627,7 +627,7 @@ namespace ZenreLia
                         TextCell info = new TextCell();
                         info.Text = rdr[2].ToString();
                         if (int.Parse(rdr[1].ToString()) == 1) info.Detail = "Leader"; else info.Detail = "Member";
-                        info.Tapped += Cell_Tapped1;
+                        info.Tapped += Character_Tapped;
                         info.TextColor = allColor;
                         info.DetailColor = Color.White;
                         this.tablesection_1.Add(info);
