@@ -14,7 +14,7 @@ namespace ZenreLia
         {
             if (CheckLicenseOnLineFunctions())
             {
-                string theSenderCellid = ((TextCell)sender).BindingContext.ToString();
+                string accountID = ((TextCell)sender).BindingContext.ToString();
                 string action = await DisplayActionSheet("حدد الخيار المناسب", "اغلاق", null, new[] { "عرض الشخصيات", "عرض الإحصائيات", "نسخ المحتوى" });
                 switch (action)
                 {
@@ -22,12 +22,12 @@ namespace ZenreLia
                         {
                             lbl_0_0.Focus();
                             tablesection_1.Clear();
-                            string builder = "server=" + ip2 + ";user=" + user2 + ";database=" + database2 +
+                            string myConnectionString = "server=" + ip2 + ";user=" + user2 + ";database=" + database2 +
                                              ";port=" + port2 + ";password=" + password2;
 
-                            var conn = new MySqlConnection(builder);
+                            var conn = new MySqlConnection(myConnectionString);
 
-                            var tryFind = 0;
+                            var error = 0;
                             try
                             {
                                 conn.Open();
@@ -35,9 +35,8 @@ namespace ZenreLia
                                     new MySqlCommand(
                                         "SELECT charactername,money,bankmoney,hoursplayed,lastarea FROM characters WHERE account=@account",
                                         conn);
-                                cmd.Parameters.AddWithValue("@account", theSenderCellid);
+                                cmd.Parameters.AddWithValue("@account", accountID);
                                 var rdr = await cmd.ExecuteReaderAsync();
-                                var i = 0;
                                 while (await rdr.ReadAsync())
                                 {
                                     var txt = new TextCell();
@@ -48,7 +47,6 @@ namespace ZenreLia
                                     txt.TextColor = allColor;
                                     txt.DetailColor = Color.White;
                                     tablesection_1.Add(txt);
-                                    i++;
                                 }
 
                                 section_Picker.SelectedIndex = -1;
@@ -56,10 +54,10 @@ namespace ZenreLia
                             }
                             catch
                             {
-                                tryFind = 1;
+                                error = 1;
                             }
 
-                            switch (tryFind)
+                            switch (error)
                             {
                                 case 0:
                                     break;
@@ -138,8 +136,7 @@ namespace ZenreLia
 
         private bool isEntryEmpty(Entry myEntry)
         {
-            var connectionProfiles = Connectivity.NetworkAccess;
-            if ((myEntry.Text != null) && (myEntry.Text != "") && (connectionProfiles == NetworkAccess.Internet))
+            if ((myEntry.Text != null) && (myEntry.Text != "") && (Connectivity.NetworkAccess == NetworkAccess.Internet))
                 return false;
             return true;
         }
@@ -168,15 +165,15 @@ namespace ZenreLia
                 return;
             }
 
-            var answerq = await DisplayAlert("تنبيه!",
+            var answer = await DisplayAlert("تنبيه!",
                 "انت تقوم بتوزيع المال على بنك جميع اللاعبين, لايمكن عكس هذا الاجراء بعد الضغط على زر نعم\n $" +
                 Entry_MoneyForAllAmount.Text, "نعم", "لا");
-            if (answerq)
+            if (answer)
             {
-                string builder = "server=" + ip2 + ";user=" + user2 + ";database=" + database2 + ";port=" + port2 +
+                string myConnectionString = "server=" + ip2 + ";user=" + user2 + ";database=" + database2 + ";port=" + port2 +
                                  ";password=" + password2;
 
-                var conn = new MySqlConnection(builder);
+                var conn = new MySqlConnection(myConnectionString);
 
                 try
                 {
@@ -206,15 +203,15 @@ namespace ZenreLia
                 return;
             }
 
-            var answerq = await DisplayAlert("تنبيه!",
+            var answer = await DisplayAlert("تنبيه!",
                 "انت تقوم بتوزيع الجي سي على جميع اللاعبين, لايمكن عكس هذا الاجراء بعد الضغط على زر نعم\n GC" +
                 Entry_GCForAllAmount.Text, "نعم", "لا");
-            if (answerq)
+            if (answer)
             {
-                string builder = "server=" + ip2 + ";user=" + user2 + ";database=" + database2 + ";port=" + port2 +
+                string myConnectionString = "server=" + ip2 + ";user=" + user2 + ";database=" + database2 + ";port=" + port2 +
                                  ";password=" + password2;
 
-                var conn = new MySqlConnection(builder);
+                var conn = new MySqlConnection(myConnectionString);
 
                 try
                 {
@@ -245,10 +242,10 @@ namespace ZenreLia
                 return;
             }
 
-            string builder = "server=" + ip2 + ";user=" + user2 + ";database=" + database2 + ";port=" + port2 +
+            string myConnectionString = "server=" + ip2 + ";user=" + user2 + ";database=" + database2 + ";port=" + port2 +
                              ";password=" + password2;
 
-            var conn = new MySqlConnection(builder);
+            var conn = new MySqlConnection(myConnectionString);
 
             try
             {
@@ -280,12 +277,12 @@ namespace ZenreLia
                 return;
             }
 
-            string builder = "server=" + ip2 + ";user=" + user2 + ";database=" + database2 + ";port=" + port2 +
+            string myConnectionString = "server=" + ip2 + ";user=" + user2 + ";database=" + database2 + ";port=" + port2 +
                              ";password=" + password2;
 
-            var conn = new MySqlConnection(builder);
-            var conn2 = new MySqlConnection(builder);
-            var conn3 = new MySqlConnection(builder);
+            var conn = new MySqlConnection(myConnectionString);
+            var conn2 = new MySqlConnection(myConnectionString);
+            var conn3 = new MySqlConnection(myConnectionString);
             try
             {
                 conn.Open();
@@ -347,10 +344,10 @@ namespace ZenreLia
                     return;
                 }
 
-                string builder = "server=" + ip2 + ";user=" + user2 + ";database=" + database2 + ";port=" +
+                string myConnectionString = "server=" + ip2 + ";user=" + user2 + ";database=" + database2 + ";port=" +
                                  port2 + ";password=" + password2;
 
-                var conn = new MySqlConnection(builder);
+                var conn = new MySqlConnection(myConnectionString);
 
                 try
                 {
@@ -361,10 +358,10 @@ namespace ZenreLia
                                NextSaltDigit(r) + NextSaltDigit(r);
                     r.Dispose();
 
-                    var newPass = EncryptorDecrypt(
-                        EncryptorDecrypt(Entry_NewPassword.Text).ToLower() +
+                    var newPass = Md5Hash(
+                        Md5Hash(Entry_NewPassword.Text).ToLower() +
                         salt)
-                        .ToLower().ToLower();
+                        .ToLower();
                     var cmd = new MySqlCommand("UPDATE accounts SET password=@password ,salt=@salt WHERE username=@username", conn);
                     cmd.Parameters.AddWithValue("@password", newPass);
                     cmd.Parameters.AddWithValue("@salt", salt);
@@ -402,10 +399,10 @@ namespace ZenreLia
             return buffer[0] % 9;
         }
 
-        public static string EncryptorDecrypt(string securityCode)
+        public static string Md5Hash(string text)
         {
             MD5 md5 = System.Security.Cryptography.MD5.Create();
-            byte[] inputBytes = System.Text.Encoding.ASCII.GetBytes(securityCode);
+            byte[] inputBytes = System.Text.Encoding.ASCII.GetBytes(text);
             byte[] hash = md5.ComputeHash(inputBytes);
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             for (int i = 0; i < hash.Length; i++)
@@ -424,12 +421,12 @@ namespace ZenreLia
                 return;
             }
 
-            string builder = "server=" + ip2 + ";user=" + user2 + ";database=" + database2 + ";port=" + port2 +
+            string myConnectionString = "server=" + ip2 + ";user=" + user2 + ";database=" + database2 + ";port=" + port2 +
                              ";password=" + password2;
 
-            var conn = new MySqlConnection(builder);
-            var conn2 = new MySqlConnection(builder);
-            var conn3 = new MySqlConnection(builder);
+            var conn = new MySqlConnection(myConnectionString);
+            var conn2 = new MySqlConnection(myConnectionString);
+            var conn3 = new MySqlConnection(myConnectionString);
 
             try
             {
@@ -488,12 +485,12 @@ namespace ZenreLia
                 return;
             }
 
-            string builder = "server=" + ip2 + ";user=" + user2 + ";database=" + database2 + ";port=" + port2 +
+            string myConnectionString = "server=" + ip2 + ";user=" + user2 + ";database=" + database2 + ";port=" + port2 +
                              ";password=" + password2;
 
-            var conn = new MySqlConnection(builder);
-            var conn2 = new MySqlConnection(builder);
-            var conn3 = new MySqlConnection(builder);
+            var conn = new MySqlConnection(myConnectionString);
+            var conn2 = new MySqlConnection(myConnectionString);
+            var conn3 = new MySqlConnection(myConnectionString);
             try
             {
                 conn.Open();
@@ -552,12 +549,12 @@ namespace ZenreLia
                 return;
             }
 
-            string builder = "server=" + ip2 + ";user=" + user2 + ";database=" + database2 + ";port=" + port2 +
+            string myConnectionString = "server=" + ip2 + ";user=" + user2 + ";database=" + database2 + ";port=" + port2 +
                              ";password=" + password2;
 
-            var conn = new MySqlConnection(builder);
-            var conn2 = new MySqlConnection(builder);
-            var conn3 = new MySqlConnection(builder);
+            var conn = new MySqlConnection(myConnectionString);
+            var conn2 = new MySqlConnection(myConnectionString);
+            var conn3 = new MySqlConnection(myConnectionString);
 
             try
             {

@@ -78,14 +78,10 @@ namespace ZenreLia
 
         private async void registerInGalsazoHost()
         {
-            string myConnectionString = BackendConnectionString;
-            string myConnectionString2 = BackendConnectionString;
-            string myConnectionString3 = BackendConnectionString;
-            string myConnectionString4 = BackendConnectionString;
-            MySqlConnection conn = new MySqlConnection(myConnectionString);
-            MySqlConnection conn2 = new MySqlConnection(myConnectionString2);
-            MySqlConnection conn3 = new MySqlConnection(myConnectionString3);
-            MySqlConnection conn4 = new MySqlConnection(myConnectionString4);
+            MySqlConnection conn = new MySqlConnection(BackendConnectionString);
+            MySqlConnection conn2 = new MySqlConnection(BackendConnectionString);
+            MySqlConnection conn3 = new MySqlConnection(BackendConnectionString);
+            MySqlConnection conn4 = new MySqlConnection(BackendConnectionString);
             try
             {
                 conn.Open();
@@ -190,14 +186,14 @@ namespace ZenreLia
                     return;
                 }
                 // default settings
-                service.addNewSetting("ip", (string)null);
-                service.addNewSetting("user", (string)null);
-                service.addNewSetting("database", (string)null);
+                service.addNewSetting("ip", null);
+                service.addNewSetting("user", null);
+                service.addNewSetting("database", null);
                 service.addNewSetting("port", "3306");
-                service.addNewSetting("password", (string)null);
-                service.addNewSetting("ip_Port", (string)null);
+                service.addNewSetting("password", null);
+                service.addNewSetting("ip_Port", null);
 
-                service.addNewSetting("Token", (string)null);
+                service.addNewSetting("Token", null);
 
                 service.addNewSetting("DisappearStats", 0);
                 service.addNewSetting("HaveConstID", 0);
@@ -397,7 +393,6 @@ namespace ZenreLia
                             MySqlCommand cmd = new MySqlCommand(query, conn);
                             MySqlDataReader rdr = await cmd.ExecuteReaderAsync();
                             waitingToLoadRows(true);
-                            int i = 0;
                             while (await rdr.ReadAsync())
                             {
                                 TextCell info = new TextCell();
@@ -411,7 +406,6 @@ namespace ZenreLia
                                 info.DetailColor = Color.White;
                                 info.BindingContext = rdr[0];
                                 this.tablesection_1.Add(info);
-                                i++;
                             }
                             waitingToLoadRows(false);
                             rdr.Close();
@@ -440,7 +434,6 @@ namespace ZenreLia
                                 string query2 = "SELECT charactername,hoursplayed FROM characters ORDER BY hoursplayed DESC LIMIT 10";
                                 MySqlCommand cmd2 = new MySqlCommand(query2, conn2);
                                 MySqlDataReader rdr = await cmd2.ExecuteReaderAsync();
-                                int i = 0;
                                 while (await rdr.ReadAsync())
                                 {
                                     TextCell info = new TextCell();
@@ -450,7 +443,6 @@ namespace ZenreLia
                                     info.DetailColor = Color.White;
                                     info.BindingContext = rdr[0];
                                     this.tablesection_1.Add(info);
-                                    i++;
                                 }
                                 rdr.Close();
                                 waitingToLoadRows(false);
@@ -488,7 +480,6 @@ namespace ZenreLia
                                 string query2 = "SELECT charactername, bankmoney+money FROM characters ORDER BY bankmoney + money DESC LIMIT 10";
                                 MySqlCommand cmd2 = new MySqlCommand(query2, conn2);
                                 MySqlDataReader rdr = await cmd2.ExecuteReaderAsync();
-                                int i = 0;
                                 while (await rdr.ReadAsync())
                                 {
                                     TextCell info = new TextCell();
@@ -498,7 +489,6 @@ namespace ZenreLia
                                     info.DetailColor = Color.White;
                                     info.BindingContext = rdr[0];
                                     this.tablesection_1.Add(info);
-                                    i++;
                                 }
                                 rdr.Close();
                                 waitingToLoadRows(false);
@@ -534,7 +524,6 @@ namespace ZenreLia
                             string query2 = "SELECT charactername,ck_info FROM characters WHERE cked=1";
                             MySqlCommand cmd2 = new MySqlCommand(query2, conn4);
                             MySqlDataReader rdr = await cmd2.ExecuteReaderAsync();
-                            int i = 0;
                             while (await rdr.ReadAsync())
                             {
                                 TextCell info = new TextCell();
@@ -544,7 +533,6 @@ namespace ZenreLia
                                 info.TextColor = allColor;
                                 info.DetailColor = Color.White;
                                 this.tablesection_1.Add(info);
-                                i++;
                             }
                             rdr.Close();
                             waitingToLoadRows(false);
@@ -571,7 +559,6 @@ namespace ZenreLia
                             string query2 = "SELECT id,name,bankbalance FROM factions";
                             MySqlCommand cmd2 = new MySqlCommand(query2, conn5);
                             MySqlDataReader rdr = await cmd2.ExecuteReaderAsync();
-                            int i = 0;
                             while (await rdr.ReadAsync())
                             {
                                 TextCell info = new TextCell();
@@ -582,7 +569,6 @@ namespace ZenreLia
                                 info.DetailColor = Color.White;
                                 info.BindingContext = rdr[0];
                                 this.tablesection_1.Add(info);
-                                i++;
                             }
                             rdr.Close();
                             waitingToLoadRows(false);
@@ -607,7 +593,7 @@ namespace ZenreLia
         {
             if (CheckLicenseOnLineFunctions())
             {
-                string script = ((TextCell)sender).BindingContext.ToString();
+                string factionID = ((TextCell)sender).BindingContext.ToString();
 
                 string myConnectionString = "server=" + ip2 + ";user=" + user2 + ";database=" + database2 + ";port=" + port2 + ";password=" + password2;
 
@@ -619,9 +605,8 @@ namespace ZenreLia
                     conn.Open();//open connection
                     waitingToLoadRows(true);
                     MySqlCommand cmd = new MySqlCommand("SELECT faction_rank,faction_leader,charactername FROM characters WHERE faction_id=@theFactionID", conn);
-                    cmd.Parameters.AddWithValue("@theFactionID", script);
+                    cmd.Parameters.AddWithValue("@theFactionID", factionID);
                     MySqlDataReader rdr = await cmd.ExecuteReaderAsync();
-                    int i = 0;
                     while (await rdr.ReadAsync())
                     {
                         TextCell info = new TextCell();
@@ -631,7 +616,6 @@ namespace ZenreLia
                         info.TextColor = allColor;
                         info.DetailColor = Color.White;
                         this.tablesection_1.Add(info);
-                        i++;
                     }
                     this.section_Picker.SelectedIndex = -1;
                     rdr.Close();

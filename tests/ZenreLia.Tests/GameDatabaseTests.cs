@@ -163,10 +163,10 @@ namespace ZenreLia.Tests
         [Fact]
         public void PasswordHashIsTheMd5OfTheMd5WithTheSalt()
         {
-            Assert.Equal("900150983CD24FB0D6963F7D28E17F72", MainPage.EncryptorDecrypt("abc"));
+            Assert.Equal("900150983CD24FB0D6963F7D28E17F72", MainPage.Md5Hash("abc"));
             string inner = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.ASCII.GetBytes("secret"))).ToLower();
             string expected = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.ASCII.GetBytes(inner + "1234567890"))).ToLower();
-            Assert.Equal(expected, MainPage.EncryptorDecrypt(MainPage.EncryptorDecrypt("secret").ToLower() + "1234567890").ToLower());
+            Assert.Equal(expected, MainPage.Md5Hash(MainPage.Md5Hash("secret").ToLower() + "1234567890").ToLower());
         }
 
         [Fact]
