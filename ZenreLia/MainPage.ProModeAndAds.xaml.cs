@@ -170,8 +170,7 @@ namespace ZenreLia
         public static Boolean isTrue(string ColName)
         {
             Service service = new Service();
-            var data5 = service.ReadRow(ColName);
-            foreach (var item in data5)
+            foreach (var item in service.ReadRow(ColName))
             {
                 if (item.settingValue == 1)
                 {
@@ -191,8 +190,7 @@ namespace ZenreLia
         private void DisappearStats_OnChanged(object sender, ToggledEventArgs e)
         {
             Service service = new Service();
-            var holder = (SwitchCell)sender;
-            if (holder.On)
+            if (((SwitchCell)sender).On)
             {
                 service.addNewSetting("DisappearStats", 1);
             }
@@ -205,8 +203,7 @@ namespace ZenreLia
         private void HaveConstID_OnChanged(object sender, ToggledEventArgs e)
         {
             Service service = new Service();
-            var holder = (SwitchCell)sender;
-            if (holder.On)
+            if (((SwitchCell)sender).On)
             {
                 service.addNewSetting("HaveConstID", 1);
             }
@@ -370,15 +367,14 @@ namespace ZenreLia
                     MTASERVERS_section.Clear();
                     PROMODE_section.Clear();
                     WEBSITE.Clear();
-                    WebClient Downloader = new WebClient();
-                    string everything = await Downloader.DownloadStringTaskAsync("http://galsazo-host.example/ZenreLia/commands.php");
-                    string[] data2 = everything.Split(new string[] { "___" }, StringSplitOptions.None);
-                    string[] dataf = new string[4];
-                    foreach (string itemQ in data2)
+                    WebClient downloader = new WebClient();
+                    string feed = await downloader.DownloadStringTaskAsync("http://galsazo-host.example/ZenreLia/commands.php");
+                    string[] entries = feed.Split(new string[] { "___" }, StringSplitOptions.None);
+                    foreach (string entry in entries)
                     {
-                        dataf = itemQ.Split(new string[] { "!!!" }, StringSplitOptions.None);
-                        TextCell cell = new TextCell { Text = dataf[0], Detail = dataf[1], BindingContext = dataf[2], TextColor = Color.White, DetailColor = Color.White };
-                        switch (dataf[3].Trim())
+                        string[] fields = entry.Split(new string[] { "!!!" }, StringSplitOptions.None);
+                        TextCell cell = new TextCell { Text = fields[0], Detail = fields[1], BindingContext = fields[2], TextColor = Color.White, DetailColor = Color.White };
+                        switch (fields[3].Trim())
                         {
                             case "MTASERVERS_section":
                                 cell.Tapped += Command_Tapped;
@@ -485,10 +481,10 @@ namespace ZenreLia
                 AntiSpam_1 = false;
                 timer_AntiSpam_1(120);
                 await DisplayAlert("Spam", "يرجى عدم تكرار الضغط على اي زر لإن ذلك يؤدي الى حظرك مؤقتا\n تم حظرك 120 ثانية", "حسنا");
-                await Task.Delay(Convert.ToInt32(5640));
+                await Task.Delay(5640);
                 btn_ShowAds.IsEnabled = false;
                 AntiSpam_1 = false;
-                await Task.Delay(Convert.ToInt32(2320));
+                await Task.Delay(2320);
                 btn_ShowAds.IsEnabled = false;
                 AntiSpam_1 = false;
             }
@@ -641,12 +637,12 @@ namespace ZenreLia
                 await rdr.ReadAsync();
                 credits = int.Parse(rdr[0].ToString());
                 await Task.Delay(1000);
-                string holder2 = "Galsazo-Host.example - Credits: " + credits + "";
+                string title = "Galsazo-Host.example - Credits: " + credits;
                 Title = "";
-                foreach (char item121 in holder2)
+                foreach (char letter in title)
                 {
-                    Title = Title + item121;
-                    await Task.Delay(Convert.ToInt32(40));
+                    Title = Title + letter;
+                    await Task.Delay(40);
                 }
                 lbl_Credits.Text = "Your Credits is: " + credits + "";
             }
@@ -664,11 +660,11 @@ namespace ZenreLia
             canClick = false;
             await Task.Delay(15000);
             lbl_OGPMessage.Text = "";
-            string holder = "Galsazo-Host.example";
-            foreach (char item in holder)
+            string signature = "Galsazo-Host.example";
+            foreach (char item in signature)
             {
                 lbl_OGPMessage.Text = lbl_OGPMessage.Text + item;
-                await Task.Delay(Convert.ToInt32(50));
+                await Task.Delay(50);
             }
             canClick = true;
         }
@@ -703,10 +699,9 @@ namespace ZenreLia
                     {
                         WebClient wc = new WebClient();
                         Uri url = new UriBuilder("https://panel.galsazo-host.example/ogp_api.php?gamemanager/start" + "&token=" + Token + "&ip=" + ip + "&port=" + port + "&mod_key=default").Uri;
-                        WebClient client = new WebClient();
-                        string holder = await wc.DownloadStringTaskAsync(url);
+                        string result = await wc.DownloadStringTaskAsync(url);
 
-                        if (holder.Contains("been started"))
+                        if (result.Contains("been started"))
                         {
                             lbl_OGPMessage.Text = "تم تشغيل السيرفر";
 
@@ -715,9 +710,9 @@ namespace ZenreLia
                         }
                         else
                         {
-                            string holder2 = holder.Split(':')[2];
-                            holder2 = holder2.Replace('}', ' ');
-                            lbl_OGPMessage.Text = holder2;
+                            string error = result.Split(':')[2];
+                            error = error.Replace('}', ' ');
+                            lbl_OGPMessage.Text = error;
                         }
                     }
                     catch
@@ -733,6 +728,6 @@ namespace ZenreLia
 
             }
         }
+        #endregion
     }
-    #endregion
 }
