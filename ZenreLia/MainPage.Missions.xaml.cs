@@ -52,8 +52,6 @@ namespace ZenreLia
             {
                 actionLog = "قبول المهمة";
             }
-            rdr = null;
-            readDeviceId = null;
         }
         catch
         {
@@ -76,14 +74,14 @@ namespace ZenreLia
                 case "إتمام المهمة وإرسال الدليل":
 
 
-                    string deliverAsk = await DisplayActionSheet("كيف تريد إرسال الدليل؟", "إغلاق", null, "ديسكورد","فيسبوك","فتح موقع سحابة النخيل","وتساب");
+                    string channel = await DisplayActionSheet("كيف تريد إرسال الدليل؟", "إغلاق", null, "ديسكورد","فيسبوك","فتح موقع سحابة النخيل","وتساب");
 
-                    string stringy = ((TextCell)sender).Text + "\n\n My Device ID:" + deviceId
+                    string proof = ((TextCell)sender).Text + "\n\n My Device ID:" + deviceId
                   + "\n\n سأرسل صورة ورابط للدليل الان";
 
-                    await Clipboard.SetTextAsync(stringy);
+                    await Clipboard.SetTextAsync(proof);
 
-                    switch (deliverAsk)
+                    switch (channel)
                     {
                         case "ديسكورد":
                             await Launcher.OpenAsync("https://palm-cloud.example/discord");
@@ -97,7 +95,7 @@ namespace ZenreLia
                             break;
                         case "وتساب":
 
-                            await Launcher.OpenAsync("https://wa.me/+10000000000?text=" + System.Uri.EscapeDataString(stringy));
+                            await Launcher.OpenAsync("https://wa.me/+10000000000?text=" + System.Uri.EscapeDataString(proof));
 
                             break;
                       
@@ -112,14 +110,14 @@ namespace ZenreLia
                     }
                     break;
                 case "عرض تفاصيل الجائزة":
-                    string two = "" + ((TextCell)sender).Text + "\n\n" + ((TextCell)sender).Detail + "\n\n" + ((TextCell)sender).BindingContext;
+                    string content = ((TextCell)sender).Text + "\n\n" + ((TextCell)sender).Detail + "\n\n" + ((TextCell)sender).BindingContext;
 
 
-                    bool deliver = await DisplayAlert("المحتوى", two, "نسخ بالكامل", "نسخ السطر الاخير فقط");
+                    bool copyAll = await DisplayAlert("المحتوى", content, "نسخ بالكامل", "نسخ السطر الاخير فقط");
 
-                    if (deliver == true)
+                    if (copyAll == true)
                     {
-                        await Clipboard.SetTextAsync(two);
+                        await Clipboard.SetTextAsync(content);
                     }
                     else
                     {

@@ -25,34 +25,33 @@ namespace ZenreLia
 
             if (action == "إستبدال النقاط")
             {
-                string License = Startup.License;
-                string[] stringArray = new string[]
+                string deviceID = Startup.License;
+                string[] channels = new string[]
                     { "ديسكورد", "فيسبوك", "فتح موقع نوفا", "وتساب"};
 
-                string ContactUsReasons = await DisplayActionSheet("تم النسخ, إختر  وسيتم فتحه مباشرة", "إغلاق", null, stringArray);
-                string action_ = ContactUsReasons;
+                string channel = await DisplayActionSheet("تم النسخ, إختر  وسيتم فتحه مباشرة", "إغلاق", null, channels);
 
                 // The credits value is read when the request is built.
-                string copytext = (((TextCell)sender).Text + "\n\nMy Device ID: " + License + "\n\nMy Credits = " + credits + "\n\n أتفهم انه لايجب التواصل إلا اذا كنت املك مايكفي وقد يؤدي المخالفة إلى حظري من إستخدام التطبيق");
+                string copytext = (((TextCell)sender).Text + "\n\nMy Device ID: " + deviceID + "\n\nMy Credits = " + credits + "\n\n أتفهم انه لايجب التواصل إلا اذا كنت املك مايكفي وقد يؤدي المخالفة إلى حظري من إستخدام التطبيق");
 
                 // The clipboard is filled before any channel opens, and even when the channel
                 // sheet is closed, so the user always has the request to paste.
                 await Clipboard.SetTextAsync(copytext);
 
                 {
-                    if (action_ == "ديسكورد")
+                    if (channel == "ديسكورد")
                     { 
                         await Xamarin.Essentials.Launcher.OpenAsync("https://nova-rp.example/discord");
                     }
-                    else if (action_ == "فيسبوك")
+                    else if (channel == "فيسبوك")
                     {
                         await Xamarin.Essentials.Launcher.OpenAsync("https://nova-rp.example/facebook");
                     }
-                    else if (action_ == "فتح موقع نوفا")
+                    else if (channel == "فتح موقع نوفا")
                     {
                         await Xamarin.Essentials.Launcher.OpenAsync("https://nova-rp.example");
                     }
-                    else if (action_ == "وتساب")
+                    else if (channel == "وتساب")
                     {
                         // WhatsApp receives the same request text, escaped for the link.
                         await Xamarin.Essentials.Launcher.OpenAsync("https://wa.me/+15550100000?text=" + Uri.EscapeDataString(copytext));
@@ -62,13 +61,13 @@ namespace ZenreLia
             else if (action == "عرض تفاصيل الجائزة")
             {
                   
-                string test = (((TextCell)sender).Text + "\n\n" + ((TextCell)sender).Detail + "\n\n" + ((TextCell)sender).BindingContext);
+                string content = (((TextCell)sender).Text + "\n\n" + ((TextCell)sender).Detail + "\n\n" + ((TextCell)sender).BindingContext);
 
                 // DisplayAlert returns true only for the copy button.
-                var answer = await DisplayAlert("المحتوى", test, "نسخ", "إغلاق");
+                var answer = await DisplayAlert("المحتوى", content, "نسخ", "إغلاق");
                 if (answer == true)
                 {
-                    await Clipboard.SetTextAsync(test);
+                    await Clipboard.SetTextAsync(content);
 
                 }
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms.Xaml;
-using ZenreLia;
 using Xamarin.Forms;
 
 namespace ZenreLia

@@ -15,9 +15,9 @@ namespace ZenreLia
 			this.ip2 = ip2; this.user2 = user2; this.database2 = database2; this.port2 = port2; this.password2 = password2;
 			MainPage main = new MainPage();
 			main.checkUpdates(false);
-			stage_1_SearchForGroundMoney();
+			SearchForGroundMoney();
 		}
-		private async void stage_1_SearchForGroundMoney()
+		private async void SearchForGroundMoney()
 		{
 			string constring = "server=" + this.ip2 + ";user=" + this.user2 + ";database=" + this.database2 + ";port=" + this.port2 + ";password=" + this.password2;
 			MySqlConnection conn = new MySqlConnection(constring);
@@ -26,7 +26,6 @@ namespace ZenreLia
 				conn.Open();
 				MySqlCommand cmd = new MySqlCommand("SELECT itemvalue,x,y,z,interior,dimension,creator FROM worlditems WHERE itemid=134", conn);
 				var rdr = await cmd.ExecuteReaderAsync();
-				int rowCount = 0;
 				while (await rdr.ReadAsync())
 				{
 					TextCell cell = new TextCell();
@@ -43,7 +42,6 @@ namespace ZenreLia
 						cell.DetailColor = Color.Red;
 					}
 					tablesection_1.Add(cell);
-					rowCount++;
 				}
 			}catch (Exception e)
 			{
