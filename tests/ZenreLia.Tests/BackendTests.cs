@@ -17,7 +17,7 @@ namespace ZenreLia.Tests
             Assert.Contains("[ad] rewarded video shown", session.Line("click btn_ShowAds"));
             Assert.Equal(4, Backend("credits", session.Device));
             Assert.Equal(49, Backend("MaxDailyAllow", session.Device));
-            string locked = session.Line("show");
+            string locked = session.Line("wait 2", "show");
             Assert.Contains("btn_ShowAds: مشاهدة إعلان (+1) (disabled)", locked);
             Assert.Matches("lbl_ads_information: 1[0-4]\n", locked);
             Assert.Contains("btn_ShowAds is disabled", session.Line("click btn_ShowAds"));
